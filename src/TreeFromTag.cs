@@ -1,0 +1,7 @@
+using mslisp;
+using Mcd;
+
+namespace Engine {
+  class TreeFromTag : FunctionBase {
+  }
+}
