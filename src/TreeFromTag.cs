@@ -3,5 +3,8 @@ using Mcd;
 
 namespace Engine {
   class TreeFromTag : FunctionBase {
+    public override object Invoke(object[] args) {
+      return Interpreter.read(new System.IO.StringReader((string)args[0]));
+    }
   }
 }
