@@ -1,21 +1,18 @@
 using System;
-using System.Reflection;
 using System.Collections;
 using Mcd;
 using mslisp;
-using Engine;
 
 namespace Engine {
   class ScanBTSym : FunctionBase {
-    [DefaultMemberAttribute("Item")]
       class BlockTerms : Hashtable {
 	public BlockTerms(){
-	  this["mc_find"] = (object)true;
-	  this["mc_minerr"] = (object)true;
-	  this["mc_minimize"] = (object)true;
-	  this["mc_maximize"] = (object)true;
-	  this["mc_odesolve"] = (object)true;
-	  this["mc_pdesolve"] = (object)true;
+	  this["mc_find"] = true;
+	  this["mc_minerr"] = true;
+	  this["mc_minimize"] = true;
+	  this["mc_maximize"] = true;
+	  this["mc_odesolve"] = true;
+	  this["mc_pdesolve"] = true;
 	}
       }
 
@@ -51,7 +48,7 @@ namespace Engine {
 	    btFound = true;
 	    if (symbolicFound)
 	      break;
-	  } else if (o == (object)m_symbolic) {
+	  } else if (o == m_symbolic) {
 	    symbolicFound = true;
 	    if (btFound)
 	      break;
