@@ -22,7 +22,7 @@ namespace Engine {
       lin = 0;
 
       if (cond.args.Length > 1)
-	chid = global::Module1.fo(cond.args[1].ToString());
+	chid = Convert.ToUInt32(cond.args[1].ToString());
 
       if (cond.args.Length > 2)
 	lin = Convert.ToUInt32(cond.args[2].ToString());
