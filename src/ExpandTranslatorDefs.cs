@@ -8,7 +8,7 @@ namespace Engine {
       if (defs != null) {
 	int len = PCons.length(defs);
 	string[] exprs = new string[len * 3];
-	string rawname, defname;
+	string rawname;
 	int i = 2;
 	for (uint j = (uint)len; j > 0; j--) {
 	  rawname = defs.hd.ToString();
