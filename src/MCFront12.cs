@@ -71,9 +71,8 @@ namespace Engine {
     IDictionary FilterDict(IDictionary d) {
       IDictionary f = new Hashtable();
       foreach (object k in d.Keys) {
-	object o = d[k];
 	if (k.ToString().StartsWith("%"))
-	  f[k] = o;
+	  f[k] = d[k];
       }
       return f;
     }
@@ -135,7 +134,7 @@ namespace Engine {
     public virtual void WaitValue(int h) {
       m_wait_value.Invoke1(h);
     }
-    public virtual System.Collections.IDictionary GetValueAt(int h, string name) {
+    public virtual IDictionary GetValueAt(int h, string name) {
       return m_get_value_at.Invoke2(h, name) as IDictionary;
     }
     public virtual IDictionary GetLastAvailable(string name) {
