@@ -2,7 +2,7 @@ using mslisp;
 
 namespace Engine {
   public partial class MCFront12 {
-    static Interpreter load_interpeter() {
+    static Interpreter load_interpreter() {
       Interpreter i = new Interpreter();
       i.load(find_front12_lisp());
       return i;
@@ -12,7 +12,7 @@ namespace Engine {
     }
     // the host calls it after the constructor
     public void Init(string appData) {
-      m_interpreter = load_interpeter();
+      m_interpreter = load_interpreter();
       init(m_interpreter, m_notify, appData);
     }
   }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using mslisp;
-using depman;
 using Mcd;
 using Mpl.Engine;
 
@@ -107,7 +106,7 @@ namespace Engine {
     public static void Init0(string appData, MCCore12 core) {
       s_loaded_files = new Hashtable();
       /* initialize global interpreter */
-      Interpreter i = load_interpeter();
+      Interpreter i = load_interpreter();
       i.set_special("*app-data*", appData);
       i.set_special("*loaded-files*", s_loaded_files);
       lispf(i, "init0").Invoke1(core);
