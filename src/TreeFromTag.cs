@@ -1,5 +1,4 @@
 using mslisp;
-using Mcd;
 
 namespace Engine {
   class TreeFromTag : FunctionBase {

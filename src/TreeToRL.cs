@@ -1,6 +1,4 @@
 using System.IO;
-using Mcd;
-using mslisp;
 
 public class TreeToRL {
   static bool Match(TextReader @in, string str, ref string @out) {
